@@ -230,7 +230,7 @@ namespace DBChecker.Manager
         public async Task CheckCollateErrors(string databaseName, string tableName, List<ModelColumnInformation> tableColumns)
         {
             var collatesValid = await CheckCollates("Latin1_General_CS_AS");
-            collatesValid &= await CheckCollates("Latin1_General_CS_AS");
+            collatesValid &= await CheckCollates("Latin1_General_CI_AS");
 
             async Task<bool> CheckCollates(string collation)
             {
@@ -1257,7 +1257,7 @@ namespace DBChecker.Manager
             {
                 case "FLOAT":
                     query = ResourcenManager.GetFieldsOutsideRangeScript(indexColumn, tableName, standardXmlColumn.Name,
-                        minValue, maxValue, "money", withDecimal: true);
+                        minValue, maxValue, "money", targetIsFloat: true);
                     break;
                 case "DECIMAL":
                     {
@@ -1267,7 +1267,7 @@ namespace DBChecker.Manager
                         {
                             query = ResourcenManager.GetFieldsOutsideRangeScript(indexColumn, tableName,
                                 standardXmlColumn.Name,
-                                minValue, maxValue, "money", withDecimal: false);
+                                minValue, maxValue, "money", targetIsFloat: false);
                         }
                         else
                         {
