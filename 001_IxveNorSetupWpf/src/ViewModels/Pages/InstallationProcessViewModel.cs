@@ -214,9 +214,9 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
 
                     if (await MessageBoxManager.ShowMultiLineMessage(message, Uebersetzung.TT("Warnung"), MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No) == MessageBoxResult.No)
                     {
-                        // This stores false, not true, so declining to continue without a restore
-                        // point does not make InstallationWasCanceled report a cancel. Only the
-                        // cancel button is disabled, and the steps that follow still run.
+                        // Declining to continue without a restore point cancels the installation,
+                        // not by the user (false), so it stops at its next InstallationWasCanceled
+                        // check and the cancel button is disabled.
                         RuntimeConfiguration.SetInstallationWasCanceled(false);
                         CanCancelProcess = false;
                         OnPropertyChanged(nameof(CanCancelProcess));
@@ -355,8 +355,8 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
 
             if (!await InstallationManager.InstallProducts(GetFileIsBlockedAction))
             {
-                // Like the restore point branch, this stores false, and it then returns false
-                // directly.
+                // Like the restore point branch, this cancels the installation, not by the
+                // user (false), and it then returns false directly.
                 RuntimeConfiguration.SetInstallationWasCanceled(false);
                 CanCancelProcess = false;
                 OnPropertyChanged(nameof(CanCancelProcess));

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using IxveNor.Setup.Manager.BackgroundTasks;
 using IxveNor.Setup.Wpf.ViewModels.Pages;
-using IxveNor.Logging;
 using Microsoft.Extensions.Logging;
 
 namespace IxveNor.Setup.Wpf.Views.Installation
