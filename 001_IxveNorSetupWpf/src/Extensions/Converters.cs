@@ -5,16 +5,6 @@ using System.Windows.Data;
 
 namespace IxveNor.Setup.Wpf.Extensions
 {
-    /// <summary>Turns an int indent into a left margin, e.g. the feature indent of the program list.</summary>
-    public class IndentToMarginConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => new Thickness(value is int indent ? indent : 0, 0, 0, 0);
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotSupportedException();
-    }
-
     /// <summary>Negates a bool, e.g. IsStatic to IsEnabled.</summary>
     public class InverseBooleanConverter : IValueConverter
     {

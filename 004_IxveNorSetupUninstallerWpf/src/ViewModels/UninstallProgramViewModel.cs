@@ -235,6 +235,8 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             {
                 program.IsSelected = false;
             }
+
+            OnPropertyChanged(nameof(CanExecuteUninstall));
         }
 
         private void SelectAllExecute(object parameter)
@@ -243,6 +245,8 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             {
                 program.IsSelected = true;
             }
+
+            OnPropertyChanged(nameof(CanExecuteUninstall));
         }
 
         private void GoBackToInstallationsExecute(object parameter)

@@ -83,7 +83,7 @@ namespace IxveNor.Tests.Setup
     }
 
     /// <summary>Records what the view models ask the application for.</summary>
-    internal sealed class RecordingAppManager : IxveNor.Setup.Wpf.Manager.IAppManager
+    internal sealed class RecordingAppManager : IxveNor.Setup.Wpf.Manager.IAppManager, IxveNor.Uninstaller.Wpf.Manager.IAppManager
     {
         private BaseViewModel previousView;
 

@@ -62,7 +62,7 @@ namespace IxveNor.Setup.Manager.Models.Runtime
             return GetSetupConfiguration().Variables;
         }
 
-        public void SetSelectedProgramIds(IEnumerable<string> ids)
+        public virtual void SetSelectedProgramIds(IEnumerable<string> ids)
         {
             SelectedProgramIds = ids.ToList();
         }
