@@ -10,8 +10,8 @@ using System.Xml.Linq;
 namespace IxveNor.StandardXmlReader
 {
     /// <summary>
-    /// Reads the Standard.xml the locator points at. Its root DbSchema holds Tabelle, Blobkey and
-    /// SqlSkript elements:
+    /// Reads the Standard.xml the locator points at. Its root DbSchema carries the schema's Version
+    /// (a whole number, which the installer compares) and holds Tabelle, Blobkey and SqlSkript elements:
     /// - Tabelle: Name, ViewIDFeld; children Feld, Index, Fremdschluessel.
     /// - Feld: Name, Typ (a SqlDbType name; Timestamp marks the row version), Laenge,
     ///   Nachkommastellen, Collation, Datentyp (a StandardXmlDatenTyp name) and the flags
