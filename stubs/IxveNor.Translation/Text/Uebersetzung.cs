@@ -21,8 +21,6 @@ namespace IxveNor.Translation.Text
         /// <summary>Raised after <see cref="SetLanguage"/> has switched the table.</summary>
         public static event EventHandler LanguageChanged;
 
-        public static string CurrentLanguage { get; private set; } = "de-DE";
-
         private static string TableDirectory => AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>The languages that have a table beside the program (German needs none).</summary>
@@ -48,7 +46,6 @@ namespace IxveNor.Translation.Text
                 }
             }
             table = newTable;
-            CurrentLanguage = language;
             LanguageChanged?.Invoke(null, EventArgs.Empty);
         }
 
