@@ -20,10 +20,8 @@ using IxveNor.Setup.Wpf.ViewModels.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 
@@ -77,7 +75,7 @@ public partial class App
         services.AddSingleton<ISqlServerManager, SqlServerManager>();
         services.AddSingleton<IFunctionsManager, FunctionsManager>();
         services.AddSingleton<IContactFactory, ContactFactory>();
-        services.AddSingleton(GetAvailableLanguages());
+        services.AddSingleton(DisplayLanguage.GetAvailableLanguages());
 
         services.AddSingleton<MainWindowViewModel>();
         // Kept for the run: its list is built once and reused when the page is shown again.
@@ -96,17 +94,6 @@ public partial class App
         services.AddTransient<InstallationProcessViewModel>();
         services.AddTransient<InstallationSuccessViewModel>();
         services.AddTransient<InstallationCanceledViewModel>();
-    }
-
-    /// <summary>
-    /// German and each language that has a translation table beside the program.
-    /// </summary>
-    private static List<DisplayLanguage> GetAvailableLanguages()
-    {
-        return new[] { "de-DE" }
-            .Concat(IxveNor.Translation.Text.Uebersetzung.GetTranslatedLanguages())
-            .Select(token => new DisplayLanguage(token, new CultureInfo(token).NativeName))
-            .ToList();
     }
 
     /// <summary>

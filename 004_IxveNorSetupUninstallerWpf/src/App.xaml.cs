@@ -21,10 +21,8 @@ using IxveNor.Uninstaller.Wpf.Manager;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 
@@ -53,10 +51,7 @@ namespace IxveNor.Setup.Uninstaller.Wpf
             ServiceProvider = services.BuildServiceProvider();
 
             WindowViewModel = Resolve<UninstallerWindowViewModel>();
-            WindowViewModel.AvailableLanguages = new[] { "de-DE" }
-                .Concat(IxveNor.Translation.Text.Uebersetzung.GetTranslatedLanguages())
-                .Select(token => new DisplayLanguage(token, new CultureInfo(token).NativeName))
-                .ToList();
+            WindowViewModel.AvailableLanguages = DisplayLanguage.GetAvailableLanguages();
             new UninstallerWindow { DataContext = WindowViewModel }.Show();
             NavigateTo<UninstallInstanceViewModel>();
         }

@@ -1,8 +1,12 @@
 // Stand-in for the maker's installer engine (IxveNor.Setup.Controls, not part of this repository): its WPF
 // parts, plain.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Linq;
 using IxveNor.Setup.Controls.Models;
+using IxveNor.Translation.Text;
 
 namespace IxveNor.Setup.Controls.Translation
 {
@@ -33,5 +37,14 @@ namespace IxveNor.Setup.Controls.Translation
         public string Token { get; }
 
         public string Name { get; }
+
+        /// <summary>German, the language of the texts, and each language with a translation table beside the program.</summary>
+        public static List<DisplayLanguage> GetAvailableLanguages()
+        {
+            return new[] { "de-DE" }
+                .Concat(Uebersetzung.GetTranslatedLanguages())
+                .Select(token => new DisplayLanguage(token, new CultureInfo(token).NativeName))
+                .ToList();
+        }
     }
 }

@@ -161,6 +161,8 @@ namespace IxveNor.Setup.Manager.Manager.Installation
         /// </summary>
         public async Task<bool> InstallProducts(Func<IComparablePath, BlockingProcess, Task<FileIsBlockedResult>> onFileBlocked)
         {
+            var mainPath = MainPath;
+            var keepBackup = KeepBackup;
             foreach (var package in RuntimeConfiguration.GetAllPackagesToInstall())
             {
                 UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("Installiere {0}", DisplayName(package)), true);
@@ -174,10 +176,10 @@ namespace IxveNor.Setup.Manager.Manager.Installation
                     if (RuntimeConfiguration.InstallationWasCanceled())
                         return true;
 
-                    var target = Path.Combine(MainPath, file.Substring(source.Length).TrimStart(Path.DirectorySeparatorChar));
+                    var target = Path.Combine(mainPath, file.Substring(source.Length).TrimStart(Path.DirectorySeparatorChar));
                     var copied = await FileTask.Run(() =>
                     {
-                        BackupManager.SaveBeforeChange(target, KeepBackup);
+                        BackupManager.SaveBeforeChange(target, keepBackup);
                         Directory.CreateDirectory(Path.GetDirectoryName(target));
                         File.Copy(file, target, true);
                     }, target, onFileBlocked);

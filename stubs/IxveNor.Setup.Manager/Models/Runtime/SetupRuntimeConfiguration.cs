@@ -16,6 +16,7 @@ namespace IxveNor.Setup.Manager.Models.Runtime
     public class SetupRuntimeConfiguration : RuntimeConfiguration, ISetupRuntimeConfiguration
     {
         private InstallationOptions installationOptions;
+        private Startparameter startparameter;
         private bool wasCanceled;
         private bool wasCanceledByUser;
 
@@ -97,11 +98,15 @@ namespace IxveNor.Setup.Manager.Models.Runtime
             return GetSetupConfiguration().ExternProducts.Where(x => SelectedProgramIds.Contains(x.Name)).ToList();
         }
 
+        /// <summary>Read from the command line once, at the first call.</summary>
         public Startparameter GetStartparameter()
         {
+            if (startparameter != null)
+                return startparameter;
+
             var arguments = CommandLineArguments.ToList();
             var installPathIndex = arguments.FindIndex(x => string.Equals(x, "/installpath", StringComparison.OrdinalIgnoreCase));
-            return new Startparameter
+            return startparameter = new Startparameter
             {
                 NoBackup = arguments.Contains("/nobackup", StringComparer.OrdinalIgnoreCase),
                 AutomaticInstallWithIniFile = arguments.Contains("/ini", StringComparer.OrdinalIgnoreCase),
