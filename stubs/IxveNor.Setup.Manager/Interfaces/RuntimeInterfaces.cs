@@ -34,6 +34,8 @@ namespace IxveNor.Setup.Manager.Interfaces.Runtime
 
         void SetSelectedProgramIds(IEnumerable<string> ids);
 
+        string InstallationsFile { get; }
+
         /// <summary>Writes the installation into the installations file; one with no installed package is taken out.</summary>
         void SaveInstallation(InstallationInformation installation);
     }

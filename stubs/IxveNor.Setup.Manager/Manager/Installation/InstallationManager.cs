@@ -269,12 +269,14 @@ namespace IxveNor.Setup.Manager.Manager.Installation
             return Task.FromResult(true);
         }
 
-        /// <summary>Writes the record into the installations file, where updates and the uninstaller find it.</summary>
+        /// <summary>Writes the record into the installations file, where updates and the uninstaller find it; a rollback restores the file.</summary>
         public Task<bool> CreateUninstall()
         {
             if (record == null)
                 return Task.FromResult(false);
 
+            // A copy even with /nobackup: a rollback takes this record back and keeps the other installations.
+            BackupManager.SaveBeforeChange(RuntimeConfiguration.InstallationsFile, true);
             RuntimeConfiguration.SaveInstallation(record);
             UserProtocollLogger.LogProtocoll(() => Uebersetzung.TT("Deinstallationsinformationen geschrieben"), true);
             return Task.FromResult(true);

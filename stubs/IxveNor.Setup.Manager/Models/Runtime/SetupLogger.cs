@@ -31,10 +31,12 @@ namespace IxveNor.Setup.Manager.Models.Runtime
 
         public abstract ComparablePath GetProtocollPath();
 
-        /// <summary>Moves the log file into the directory and goes on writing there.</summary>
+        /// <summary>Moves the log file into the directory and goes on writing there; where it cannot be created, the log stays.</summary>
         public async Task ChangeLoggerTargetDirectory(IFileSystemManager fileSystemManager, IComparablePath targetDirectory)
         {
-            await fileSystemManager.DirectoryCreateAsync(targetDirectory);
+            if (!await fileSystemManager.DirectoryCreateAsync(targetDirectory))
+                return;
+
             var oldFile = GetLoggerFileName();
             Logger = CreateLogger(targetDirectory);
             if (File.Exists(oldFile))
