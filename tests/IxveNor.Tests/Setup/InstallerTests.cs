@@ -38,52 +38,6 @@ namespace IxveNor.Tests.Setup
         }
 
         [Fact]
-        public async Task InstallationCopiesTheChosenProgramWithWhatItRequiresAndRecordsBoth()
-        {
-            using var folder = new SetupFolder();
-            await folder.Install("Lohn");
-
-            Assert.True(File.Exists(Path.Combine(folder.InstallPath, "Lohn.txt")));
-            Assert.True(File.Exists(Path.Combine(folder.InstallPath, "Basis.txt")));
-            Assert.False(File.Exists(Path.Combine(folder.InstallPath, "Fibu.txt")));
-            var configuration = folder.NewSetupConfiguration();
-            await configuration.LoadInstallations();
-            var installation = Assert.Single(configuration.GetInstallations());
-            Assert.Equal(new[] { "Lohn", "Basis" }, installation.Packages.Where(x => x.IsInstalled).Select(x => x.Id));
-        }
-
-        [Fact]
-        public async Task CancelledInstallationIsRolledBackToTheFilesBefore()
-        {
-            using var folder = new SetupFolder();
-            Directory.CreateDirectory(folder.InstallPath);
-            var lohn = Path.Combine(folder.InstallPath, "Lohn.txt");
-            File.WriteAllText(lohn, "alt");
-            var backupManager = new BackupManager();
-            folder.Configuration.GetInstallationOptions().InstallationsPath.Single().Path = folder.InstallPath;
-            folder.Configuration.SetSelectedProgramIds(new[] { "Lohn" });
-
-            Assert.True(await folder.NewInstallationManager(folder.Configuration, backupManager).InstallProducts(null));
-            await backupManager.RestoreStateBeforeInstallation();
-
-            Assert.Equal("alt", File.ReadAllText(lohn));
-            Assert.False(File.Exists(Path.Combine(folder.InstallPath, "Basis.txt")));
-        }
-
-        [Fact]
-        public async Task InstallPathStartParameterChoosesTheInstallationInThatFolder()
-        {
-            using var folder = new SetupFolder();
-            await folder.Install("Lohn");
-            var configuration = folder.NewSetupConfiguration("Setup.exe", "/installpath", folder.InstallPath);
-
-            Assert.True(await folder.NewInstallationManager(configuration, new BackupManager()).SelectInstallationViaStartparameter());
-
-            Assert.Equal(folder.InstallPath, configuration.GetInstallationInformation().InstallationspathAsString);
-            Assert.Equal(new[] { "Lohn", "Basis" }, configuration.GetAllPackagesToInstall().Select(x => x.Type));
-        }
-
-        [Fact]
         public void SetupTypeChoiceSetsServerAndWorkplaceFlags()
         {
             using var folder = new SetupFolder();

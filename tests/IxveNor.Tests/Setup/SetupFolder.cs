@@ -48,10 +48,10 @@ namespace IxveNor.Tests.Setup
 
         public InstallerLogger Logger => new InstallerLogger(new ComparablePath(Path.Combine(Root, "Log")));
 
-        /// <summary>The configuration of a new run of the setup.</summary>
-        public SetupRuntimeConfiguration NewSetupConfiguration(params string[] arguments)
+        /// <summary>The configuration of a new run of the setup, started without parameters.</summary>
+        public SetupRuntimeConfiguration NewSetupConfiguration()
         {
-            return new SetupRuntimeConfiguration(RuntimeInformations) { InstallationsFile = InstallationsFile, CommandLineArguments = arguments };
+            return new SetupRuntimeConfiguration(RuntimeInformations) { InstallationsFile = InstallationsFile, CommandLineArguments = new string[0] };
         }
 
         public UninstallRuntimeConfiguration NewUninstallConfiguration()

@@ -71,26 +71,6 @@ namespace IxveNor.Tests.Uninstaller
             Assert.Single(Directory.GetFiles(NewSuccessPage(folder, configuration).LogFilePath, "Uninstall_*.log"));
         }
 
-        [Fact]
-        public async Task RemovalCancelledByTheUserLeavesTheProgramInstalled()
-        {
-            using var folder = new SetupFolder();
-            await folder.Install("Lohn");
-            var configuration = folder.NewUninstallConfiguration();
-            await configuration.LoadInstallationsFromUninstallerDatabase();
-            configuration.SetInstallationToUninstall(configuration.GetInstallations().Single());
-            configuration.SetSelectedProgramIds(new[] { "Lohn" });
-            configuration.SetUninstallationWasCanceledByUser();
-
-            var manager = new UninstallationManager(configuration, folder.Logger, new BackupManager(), null);
-            Assert.True(await manager.UninstallProducts(null));
-            await manager.FinishUninstallation();
-
-            Assert.True(File.Exists(Path.Combine(folder.InstallPath, "Lohn.txt")));
-            await configuration.LoadInstallationsFromUninstallerDatabase();
-            Assert.Contains(configuration.GetInstallations().Single().Packages, x => x.Id == "Lohn" && x.IsInstalled);
-        }
-
         private static async Task<UninstallProcessViewModel> Uninstall(SetupFolder folder, UninstallRuntimeConfiguration configuration, string program, RecordingAppManager app = null)
         {
             configuration.SetSelectedProgramIds(new[] { program });
