@@ -59,18 +59,13 @@ namespace IxveNor.Tests.Setup
             return new UninstallRuntimeConfiguration(RuntimeInformations) { InstallationsFile = InstallationsFile };
         }
 
-        public InstallationManager NewInstallationManager(SetupRuntimeConfiguration configuration, BackupManager backupManager)
-        {
-            return new InstallationManager(configuration, RuntimeInformations, Logger, backupManager, new FunctionsManager(new RuntimeVariablesManager(), NullLogger.Instance), NullLogger.Instance);
-        }
-
         /// <summary>Installs the programs as a new installation, with the steps that install and record it.</summary>
         public async Task Install(params string[] programIds)
         {
             Configuration.SetUpdateInstallation(null, true);
             Configuration.GetInstallationOptions().InstallationsPath.Single(x => x.IsMainPath).Path = InstallPath;
             Configuration.SetSelectedProgramIds(programIds);
-            var manager = NewInstallationManager(Configuration, new BackupManager());
+            var manager = new InstallationManager(Configuration, RuntimeInformations, Logger, new BackupManager(), new FunctionsManager(new RuntimeVariablesManager(), NullLogger.Instance), NullLogger.Instance);
             await manager.InstallProducts(null);
             await manager.FinishInstallation();
             await manager.CreateUninstall();
