@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using IxveNor.Setup.Manager.IO;
 using IxveNor.Setup.Manager.Manager;
 using IxveNor.Setup.Manager.Manager.Installation;
+using IxveNor.Setup.Manager.Models.Runtime;
 using IxveNor.Setup.Wpf.ViewModels.Pages;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -100,7 +101,7 @@ namespace IxveNor.Tests.Setup
         }
 
         [Fact]
-        public async Task PathCheckRefusesRelativePathsAndThePathOfAnotherInstallation()
+        public async Task PathCheckRefusesRelativePathsAndThePathOfAnotherInstallationButNotItsOwnSinglePackagePath()
         {
             using var folder = new SetupFolder();
             await folder.Install("Lohn");
@@ -113,12 +114,17 @@ namespace IxveNor.Tests.Setup
             var relative = await check.CheckInstallationPaths();
             mainPath.Path = folder.InstallPath;
             var taken = await check.CheckInstallationPaths();
+            configuration.GetInstallations().Single().IsSingleInstanceInstallation = true;
+            ((InstallationPath)mainPath).ProductName = "Lohn";
+            mainPath.Path = Path.Combine(folder.Root, "Lohn");
+            var ownSinglePackagePath = await check.CheckInstallationPaths();
 
             Assert.False(relative.Item1);
             Assert.False(relative.Item2);
             Assert.StartsWith("Sie müssen einen vollständigen Pfad", relative.Item4);
             Assert.False(taken.Item1);
             Assert.True(taken.Item2);
+            Assert.True(ownSinglePackagePath.Item1, ownSinglePackagePath.Item4);
         }
 
         [Theory]

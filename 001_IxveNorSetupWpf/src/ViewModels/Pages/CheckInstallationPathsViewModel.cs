@@ -98,7 +98,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                 // eigenen Ort installiert werden.
                 var singleInstancePackages = RuntimeConfiguration.GetSinglePackageInstallations();
                 // Products installed on their own may use their own folder, so their paths are
-                // also treated as taken by another installation.
+                // also treated as taken for every other path of this installation.
                 var singleInstanceInstallationPaths = installationPaths
                     .Where(x => singleInstancePackages
                     .Any(y => y.Id == x.ProductName));
@@ -138,7 +138,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                         // Only a path clash sets errorPreventsInstallation; every other error
                         // leaves the user the choice to continue.
                         if (otherInstallationPaths.Any(x => x.NormalizePath().IsEqual(normalizedPath))
-                            || singleInstanceInstallationPaths.Any(x => new ComparablePath(x.Path).IsEqual(normalizedPath)))
+                            || singleInstanceInstallationPaths.Any(x => x != path && new ComparablePath(x.Path).IsEqual(normalizedPath)))
                         {
                             errorPreventsInstallation = true;
                             error = Uebersetzung.TT("Bitte wählen Sie ein anderes Zielverzeichnis aus. Das aktuell ausgewählte Verzeichnis wird von einer anderen IxveNor Installation verwendet.");
@@ -222,13 +222,14 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                     // Prüfe den verfügbaren Speicherplatz
                     var updatePath = installationPaths
                         .Where(x => !singleInstanceInstallationPaths.Contains(x))
-                        .First(x => x.IsMainPath)
+                        .FirstOrDefault(x => x.IsMainPath)
                         ?.Path;
 
                     var targetPath = RuntimeInformations.GetExecutingDirectory();
                     Logger.LogInformation("Prüfe ob auf {updatePath} genügend Speicherplatz vorhanden ist", updatePath);
-                    // Prüfe den verfügbaren Speicherplatz.
-                    var spaceCheck = await CheckEnoughBackupSpaceOnDisk(updatePath, targetPath);
+                    // Prüfe den verfügbaren Speicherplatz. Without a main path outside the single
+                    // package installations there is nothing to back up here.
+                    var spaceCheck = updatePath == null ? FileSystemRightsError.None : await CheckEnoughBackupSpaceOnDisk(updatePath, targetPath);
                     switch (spaceCheck)
                     {
                         case FileSystemRightsError.NotEnoughSpace:

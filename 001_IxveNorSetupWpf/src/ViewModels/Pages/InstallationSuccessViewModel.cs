@@ -190,14 +190,14 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             // features. Example: A (Position 1, Features [C]), B (Position 2), C (Position 3)
             // gives A, C, B.
             var packages = new List<PackageSettings>();
-            foreach (var product in selectedPackages.OrderBy(x => x.Configuration.Position))
+            foreach (var product in selectedPackages.OrderBy(x => double.TryParse(x.Configuration.Position, out var position) ? position : 0))
             {
                 // A package counts as top-level only if no selected package lists it as a feature.
                 // Feature packages are therefore never emitted on their own.
                 if (!selectedPackages.Any(x => x.Configuration.Features?.Contains(product.Type) ?? false))
                 {
                     packages.Add(product);
-                    foreach (var subProduct in selectedPackages.Where(x => product.Configuration.Features.Contains(x.Type)).OrderBy(x => x.Configuration.Position))
+                    foreach (var subProduct in selectedPackages.Where(x => product.Configuration.Features.Contains(x.Type)).OrderBy(x => double.TryParse(x.Configuration.Position, out var position) ? position : 0))
                     {
                         packages.Add(subProduct);
                     }
@@ -215,7 +215,9 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                         var exceutables = new List<ProductSettings>();
                         exceutables.AddRange(allInstalledFiles.Where(x => x.Product == product.Type && x.CanBeStartedFromUi));
 
-                        var startButtons = product.Configuration?.StartButtons ?? new List<StartButton>();
+                        // A copy, so the required packages' buttons are not added to the
+                        // package's own list.
+                        var startButtons = (product.Configuration?.StartButtons ?? new List<StartButton>()).ToList();
                         // Measured before the required packages are merged in. A product whose
                         // only startable files come from its requirements still gets the plain
                         // non-startable entry if its visibility condition holds.

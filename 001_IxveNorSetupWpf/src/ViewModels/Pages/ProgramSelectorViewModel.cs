@@ -358,9 +358,9 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                 // products nor packages, so that they are the only entries.
                 checkedPrograms.Add(new ExternProgramSelectionViewModel(externProduct, logo, !setup.DummyProducts.Any() && !setup.Packages.Any(), RuntimeInformations));
             }
-            // If parsing fails, the maximum position is 0. Dummy products are shown only for new
-            // installs and are flagged when their position lies beyond that maximum.
-            int.TryParse(setup.Packages.Max(x => x.Configuration.Position), out var maxPacketPosition);
+            // A position that cannot be parsed counts as 0. Dummy products are shown only for new
+            // installs and are flagged when their position lies beyond the maximum.
+            var maxPacketPosition = setup.Packages.Select(x => int.TryParse(x.Configuration.Position, out var position) ? position : 0).DefaultIfEmpty().Max();
             if (installation == null)
             {
                 foreach (var dummyProduct in setup.DummyProducts)

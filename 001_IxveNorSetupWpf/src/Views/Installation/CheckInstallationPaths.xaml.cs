@@ -42,9 +42,9 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                             App.NavigateTo<LicenceViewModel>();
                             return;
                         }
-                        // A single folder gets the singular wording. The message names the checked
-                        // folders from Item3, not the failed ones returned in item2.
-                        checkPaths.Item4 = item2.Count == 1 ? Uebersetzung.FormatTT("Fehler beim anlegen des Verzeichnisses: {0}", checkPaths.Item3.First()) : Uebersetzung.FormatTT("Fehler beim anlegen der Verzeichnisse: {0}", string.Join(", ", checkPaths.Item3));
+                        // A single folder gets the singular wording. The message names the failed
+                        // folders returned in item2.
+                        checkPaths.Item4 = item2.Count == 1 ? Uebersetzung.FormatTT("Fehler beim anlegen des Verzeichnisses: {0}", item2.First()) : Uebersetzung.FormatTT("Fehler beim anlegen der Verzeichnisse: {0}", string.Join(", ", item2));
                     }
 
                     // A blocking problem is only shown and never offered to the user for override;
