@@ -193,6 +193,8 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             OnPropertyChanged(nameof(AlternativeName));
             OnPropertyChanged(nameof(DisplayText));
             OnPropertyChanged(nameof(PackageInformations));
+            OnPropertyChanged(nameof(Localization));
+            OnPropertyChanged(nameof(InstallationType));
         }
     }
 }

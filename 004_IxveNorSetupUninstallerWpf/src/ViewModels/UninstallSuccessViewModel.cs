@@ -65,8 +65,7 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             // lookups run here before the view binds them.
             Logger.LogDebug("{name}: {message}", nameof(ShowUrlRewriteMessage), ShowUrlRewriteMessage);
             Logger.LogDebug("{name}: {message}", nameof(ShowSqlMessage), ShowSqlMessage);
-            // LogFilePath dereferences the installation information without a null check, unlike
-            // ShowSqlMessage, so construction throws if it is absent.
+            // Like ShowSqlMessage, LogFilePath is null when the installation information is absent.
             Logger.LogDebug("{name}: {message}", nameof(LogFilePath), LogFilePath);
         }
 
@@ -113,7 +112,7 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
         /// <summary>
         /// Directory with setup-log files.
         /// </summary>
-        public string LogFilePath => RuntimeConfiguration.GetInstallationInformation().Installationspath.Combine(@"Setup", @"Protokoll").NormalizedPath;
+        public string LogFilePath => RuntimeConfiguration.GetInstallationInformation()?.Installationspath.Combine(@"Setup", @"Protokoll").NormalizedPath;
 
         /// <summary>
         /// Opens the user protocoll.

@@ -69,6 +69,7 @@ namespace IxveNor.Tests.Uninstaller
             Assert.Equal(2, process.MaxProgressValue);
             Assert.Equal(new[] { false, true }, app.CanCloseAppCalls);
             Assert.Single(Directory.GetFiles(NewSuccessPage(folder, configuration).LogFilePath, "Uninstall_*.log"));
+            Assert.Null(NewSuccessPage(folder, folder.NewUninstallConfiguration()).LogFilePath);
         }
 
         private static async Task<UninstallProcessViewModel> Uninstall(SetupFolder folder, UninstallRuntimeConfiguration configuration, string program, RecordingAppManager app = null)

@@ -48,8 +48,8 @@ namespace IxveNor.Setup.Manager.Models.Runtime
         /// <summary>The chosen packages and those that they require which no package left installed requires.</summary>
         public IEnumerable<PackageSettings> GetAllPackagesToUninstall()
         {
-            var packages = GetInstallerSetup(SelectedInstallation.InstanceNumber).Packages;
-            var installed = SelectedInstallation.Packages.Where(x => x.IsInstalled).Select(x => x.Id).ToList();
+            var packages = GetInstallerSetup(SelectedInstallation?.InstanceNumber).Packages;
+            var installed = SelectedInstallation?.Packages.Where(x => x.IsInstalled).Select(x => x.Id).ToList() ?? new List<string>();
             var removed = SelectedProgramIds.ToList();
             bool IsStillRequired(string type) => packages.Any(x => installed.Contains(x.Type) && !removed.Contains(x.Type) && x.Configuration.Requires.Contains(type));
 
