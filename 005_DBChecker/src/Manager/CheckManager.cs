@@ -1124,7 +1124,8 @@ namespace DBChecker.Manager
                     break;
                 case "DECIMAL":
                     {
-                        if (column.NumericPrecision > 4 || column.NumericScale > 0)
+                        // decimal(2,0) holds at most 99, which fits TinyInt.
+                        if (column.NumericPrecision > 2 || column.NumericScale > 0)
                         {
                             sqlDataType = "TinyInt";
                         }

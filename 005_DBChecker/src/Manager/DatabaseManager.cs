@@ -28,9 +28,9 @@ namespace DBChecker.Manager
             this.ResourcenManager = resourcenManager;
             StandardXmlLocator = standardXmlLocator;
             SqlReader = sqlReader;
-            // A connect timeout of 0 makes SqlClient wait indefinitely for a connection instead of
-            // failing after the default 15 seconds.
-            Builder.ConnectTimeout = 0;
+            // A server that cannot be reached fails after SqlClient's default 15 seconds instead of
+            // being waited for indefinitely.
+            Builder.ConnectTimeout = 15;
         }
 
         public async Task<List<string>> ReadDatabases()

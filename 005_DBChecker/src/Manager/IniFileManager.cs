@@ -11,14 +11,14 @@ namespace DBChecker.Manager
            string Value, StringBuilder Result, int Size, string Path);
 
         /// <summary>
-        /// Returns an empty string, not defaultValue, when the file is missing or section or key is
-        /// blank; defaultValue applies only when the entry is absent from an existing file.
+        /// Returns an empty string, not defaultValue, when section or key is blank; defaultValue
+        /// applies when the file is missing or the entry is absent from it.
         /// </summary>
         public string ReadEntry(string iniFilePath, string section, string key, string defaultValue)
         {
             if (File.Exists(iniFilePath) == false)
             {
-                return string.Empty;
+                return defaultValue;
             }
 
             if (string.IsNullOrWhiteSpace(section) || string.IsNullOrWhiteSpace(key))

@@ -141,16 +141,14 @@ HAVING COUNT(*) > 1;
         }
 
         /// <summary>
-        /// The joined [pw2] table has no database prefix, so it resolves in the connection's
-        /// current catalog rather than in databaseName. The ID inequality keeps a row from matching
-        /// itself.
+        /// The ID inequality keeps a row from matching itself.
         /// </summary>
         private async Task CheckStandardAnmeldungAlsoUsedAsSqlServerLogin(string databaseName, CancellationToken cancellationToken)
         {
             String checkSql = $@"
 SELECT DISTINCT [pw1].[Kuerzel] COLLATE Latin1_General_CI_AS AS [Kuerzel]
   FROM [{databaseName}].[dbo].[{TableName}] AS [pw1]
- INNER JOIN [{TableName}] AS [pw2]
+ INNER JOIN [{databaseName}].[dbo].[{TableName}] AS [pw2]
     ON [pw1].[Kuerzel] COLLATE Latin1_General_CI_AS = [pw2].[SQLServerBenutzer] COLLATE Latin1_General_CI_AS
  WHERE [pw1].[{TableName}_ID] <> [pw2].[{TableName}_ID]
    AND ISNULL([pw1].[SQLServerBenutzer], '') = ''
@@ -269,15 +267,14 @@ SELECT 0;
         }
         
         /// <summary>
-        /// As in the standard-login check, [pw] has no database prefix and resolves in the
-        /// connection's current catalog. Names compare case-insensitively.
+        /// Names compare case-insensitively.
         /// </summary>
         private async Task CheckMobileUserAlsoUsedAsSqlServerLogin(string databaseName, CancellationToken cancellationToken)
         {
             String checkSql = $@"
 SELECT DISTINCT [mb].[Benutzername] COLLATE Latin1_General_CI_AS AS [Benutzername]
   FROM [{databaseName}].[dbo].[SLM_BENUTZER] [mb]
- INNER JOIN [{TableName}] [pw]
+ INNER JOIN [{databaseName}].[dbo].[{TableName}] [pw]
     ON [mb].[Benutzername] COLLATE Latin1_General_CI_AS = [pw].[SQLServerBenutzer] COLLATE Latin1_General_CI_AS
  WHERE [pw].[Typ] = 0;
 ";
@@ -294,7 +291,7 @@ SELECT DISTINCT [mb].[Benutzername] COLLATE Latin1_General_CI_AS AS [Benutzernam
             String checkSql = $@"
 SELECT DISTINCT [mb].[Benutzername] COLLATE Latin1_General_CI_AS AS [Benutzername]
   FROM [{databaseName}].[dbo].[SLM_BENUTZER] [mb]
- INNER JOIN [{TableName}] [pw]
+ INNER JOIN [{databaseName}].[dbo].[{TableName}] [pw]
     ON [mb].[Benutzername] COLLATE Latin1_General_CI_AS = [pw].[Kuerzel] COLLATE Latin1_General_CI_AS
  WHERE ISNULL([pw].[SQLServerBenutzer], '') = ''
    AND [pw].[Typ] = 0;

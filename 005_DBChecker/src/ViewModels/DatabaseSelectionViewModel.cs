@@ -83,9 +83,8 @@ namespace DBChecker.ViewModels
         public async Task LoadDatabaseTables()
         {
             AllDatabases = await DatabaseManager.ReadDatabases();
-            // Always starts filtered to the "SL_" prefix, matching the default of
-            // OnlyShowIxveNorDatabases.
-            SelectableDatabases = AllDatabases.Where(x => x.StartsWith("SL_"));
+            // Filtered to the "SL_" prefix as OnlyShowIxveNorDatabases currently says.
+            SelectableDatabases = !OnlyShowIxveNorDatabases ? AllDatabases : AllDatabases.Where(x => x.StartsWith("SL_"));
             OnPropertyChanged(nameof(SelectableDatabases));
         }
 

@@ -535,9 +535,7 @@ namespace DBChecker.ViewModels
             {
                 AddLogEntry($"'{table.Name}': Folgende Datensätze enthalten ungültige Werte");
 
-                // The heading is added without a line break, so the first value follows it on the
-                // same line.
-                var report = new StringBuilder($"'{table.Name}': Folgende Datensätze enthalten ungültige Werte");
+                var report = new StringBuilder().AppendLine($"'{table.Name}': Folgende Datensätze enthalten ungültige Werte");
                 foreach (var invalidValue in invalidValues)
                 {
                     AddLogEntry(invalidValue);
@@ -591,7 +589,7 @@ namespace DBChecker.ViewModels
             {
                 AddLogEntry($"Folgende Datensätze der Tabelle '{table.Name}' enthalten ungültige Zeilenumbrüche");
 
-                var report = new StringBuilder($"Folgende Datensätze der Tabelle '{table.Name}' enthalten ungültige Zeilenumbrüche");
+                var report = new StringBuilder().AppendLine($"Folgende Datensätze der Tabelle '{table.Name}' enthalten ungültige Zeilenumbrüche");
                 foreach (var textHasLineBreak in textHasLineBreaks)
                 {
                     AddLogEntry(textHasLineBreak);

@@ -86,6 +86,13 @@ namespace IxveNor.Tests
             manager.SetDatabaseUserName(user);
 
             Assert.Equal(valid, manager.HasValidConfig());
+            Assert.True(manager.GetConnectionStringBuilder().ConnectTimeout > 0);
+        }
+
+        [Fact]
+        public void IniEntryOfAMissingFileIsTheDefault()
+        {
+            Assert.Equal("SRV", new IniFileManager().ReadEntry(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".INI"), "SQLSERVER", "NAME", "SRV"));
         }
 
         [Fact]
@@ -203,6 +210,7 @@ namespace IxveNor.Tests
             Assert.Equal(warnings, manager.Result.Warnings.Count);
             Assert.Equal(warnings, reader.Scripts.Count);
             Assert.All(reader.Scripts, x => Assert.Contains("FROM [SL_a]]b].[dbo].", x));
+            Assert.All(reader.Scripts, x => Assert.DoesNotContain("JOIN [PASSWORT]", x));
             if (warnings > 0)
             {
                 Assert.Contains(manager.Result.Warnings, x => x.StartsWith("Es existiert kein Benutzer mit Zugriff auf die Rechteverwaltung."));
