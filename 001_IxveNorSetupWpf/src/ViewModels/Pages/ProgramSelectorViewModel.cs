@@ -493,6 +493,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                     Logger.LogDebug("Programm: {name} - Selektiert: {isSelected}", program.Name, program.IsSelected);
                 }
 
+                OnPropertyChanged(nameof(CanGoToInstallation));
                 return true;
             }
 
@@ -515,6 +516,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                     Logger.LogDebug("Programm: {name} - Selektiert: {isSelected}", program.Name, program.IsSelected);
                 }
 
+                OnPropertyChanged(nameof(CanGoToInstallation));
                 return true;
             }
 

@@ -234,10 +234,14 @@ namespace IxveNor.Setup.Manager.Manager.Installation
         }
 
         /// <summary>Builds the record of the installation with the packages and files of this run.</summary>
-        public Task<bool> FinishInstallation()
+        public async Task<bool> FinishInstallation()
         {
             var setup = RuntimeConfiguration.GetSetupConfiguration();
             var options = RuntimeConfiguration.GetInstallationOptions();
+            // A new installation is numbered after all that the file records; a run started with
+            // parameters may not have read them yet.
+            if (RuntimeConfiguration.GetInstallationInformation() == null)
+                await RuntimeConfiguration.LoadInstallations();
             record = RuntimeConfiguration.GetInstallationInformation() ?? new InstallationInformation
             {
                 InstanceNumber = (RuntimeConfiguration.GetInstallations().Select(x => int.TryParse(x.InstanceNumber, out var number) ? number : 0).DefaultIfEmpty().Max() + 1).ToString(),
@@ -266,7 +270,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
 
             if (options.ShouldCreateDesktopIcons || options.ShouldCreateProgramIcons || options.ShouldRegisterAsProgramsComServer)
                 NotRebuilt("Das Anlegen von Verknüpfungen und die Registrierung als Com-Server");
-            return Task.FromResult(true);
+            return true;
         }
 
         /// <summary>Writes the record into the installations file, where updates and the uninstaller find it; a rollback restores the file.</summary>
