@@ -207,7 +207,11 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             // before, and at start.
             await UninstallationManager.ExecuteFunctions(x => x.ExecuteAtUninstallation && x.Before && x.AtStart);
 
-            await UninstallationManager.UninstallProducts(getFileIsBlockedAction);
+            // A removal that stops, such as on Abbrechen at a locked file, counts as cancelled.
+            if (await UninstallationManager.UninstallProducts(getFileIsBlockedAction) == false)
+            {
+                SetUninstallationCanceled();
+            }
 
             // A failed finish step is only logged, and cleanup and completion still go ahead.
             if (await UninstallationManager.FinishUninstallation() == false)
