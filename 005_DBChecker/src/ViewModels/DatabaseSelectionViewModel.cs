@@ -24,6 +24,8 @@ namespace DBChecker.ViewModels
             // filter is applied later in LoadDatabaseTables.
             OnlyShowIxveNorDatabases = true;
             DatabaseManager = databaseManager;
+            // The option shows what the manager still holds from an earlier check.
+            _checkPotentialForeignKeys = databaseManager.CheckPotentialForeignKeys;
 
             SelectedSqlServer = databaseManager.GetSqlServer();       
         }

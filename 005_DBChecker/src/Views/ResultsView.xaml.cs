@@ -123,6 +123,8 @@ public partial class ResultsView : UserControl
     /// </summary>
     private void BackClick(object sender, RoutedEventArgs e)
     {
+        // A check still running stops, so it does not work on beside the next one.
+        _tokenSource.Cancel();
         App.NavigateTo<DatabaseSelectionViewModel>();
     }
 
