@@ -188,16 +188,17 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             }
             // Orders packages so that each top-level package is followed directly by its selected
             // features. Example: A (Position 1, Features [C]), B (Position 2), C (Position 3)
-            // gives A, C, B.
+            // gives A, C, B. Positions compare as numbers; one that cannot be parsed counts as 0.
+            static double Position(PackageSettings package) => double.TryParse(package.Configuration.Position, out var position) ? position : 0;
             var packages = new List<PackageSettings>();
-            foreach (var product in selectedPackages.OrderBy(x => double.TryParse(x.Configuration.Position, out var position) ? position : 0))
+            foreach (var product in selectedPackages.OrderBy(Position))
             {
                 // A package counts as top-level only if no selected package lists it as a feature.
                 // Feature packages are therefore never emitted on their own.
                 if (!selectedPackages.Any(x => x.Configuration.Features?.Contains(product.Type) ?? false))
                 {
                     packages.Add(product);
-                    foreach (var subProduct in selectedPackages.Where(x => product.Configuration.Features.Contains(x.Type)).OrderBy(x => double.TryParse(x.Configuration.Position, out var position) ? position : 0))
+                    foreach (var subProduct in selectedPackages.Where(x => product.Configuration.Features.Contains(x.Type)).OrderBy(Position))
                     {
                         packages.Add(subProduct);
                     }
