@@ -193,8 +193,6 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             OnPropertyChanged(nameof(AlternativeName));
             OnPropertyChanged(nameof(DisplayText));
             OnPropertyChanged(nameof(PackageInformations));
-            OnPropertyChanged(nameof(Localization));
-            OnPropertyChanged(nameof(InstallationType));
         }
     }
 }
