@@ -7,8 +7,7 @@ namespace IxveNor.Setup.Translation {
         public static string ReplaceBranding(string text) {
             // Ordinal, case-sensitive replace: "ixvenor" or "IXVENOR" stay unchanged. Throws if
             // CompanyName is null or empty.
-            text = text.Replace("IxveNor", CompanyName);
-            return text;
+            return text.Replace("IxveNor", CompanyName);
         }
     }
 }

@@ -55,8 +55,7 @@ namespace IxveNor.Setup.Wpf.Models
         public override ComparablePath GetProtocollPath()
         {
             // The protocol path is the file name of the current logger.
-            var protocollPath = new ComparablePath(this.GetLoggerFileName());
-            return protocollPath;
+            return new ComparablePath(this.GetLoggerFileName());
         }
     }
 }

@@ -96,7 +96,7 @@ namespace IxveNor.Tests.Setup
             Assert.Equal(typeof(ExecuteCheckViewModel), app.Navigations.Single());
             Assert.True(noError, error);
             Assert.False(errorPreventsInstallation);
-            Assert.True((await check.CreateInstallationPaths(createPaths)).Item1);
+            Assert.True((await check.CreateInstallationPaths(createPaths)).Success);
             Assert.True(Directory.Exists(folder.InstallPath));
         }
 
@@ -119,12 +119,12 @@ namespace IxveNor.Tests.Setup
             mainPath.Path = Path.Combine(folder.Root, "Lohn");
             var ownSinglePackagePath = await check.CheckInstallationPaths();
 
-            Assert.False(relative.Item1);
-            Assert.False(relative.Item2);
-            Assert.StartsWith("Sie müssen einen vollständigen Pfad", relative.Item4);
-            Assert.False(taken.Item1);
-            Assert.True(taken.Item2);
-            Assert.True(ownSinglePackagePath.Item1, ownSinglePackagePath.Item4);
+            Assert.False(relative.NoErrorFound);
+            Assert.False(relative.ErrorPreventsInstallation);
+            Assert.StartsWith("Sie müssen einen vollständigen Pfad", relative.Error);
+            Assert.False(taken.NoErrorFound);
+            Assert.True(taken.ErrorPreventsInstallation);
+            Assert.True(ownSinglePackagePath.NoErrorFound, ownSinglePackagePath.Error);
         }
 
         [Theory]

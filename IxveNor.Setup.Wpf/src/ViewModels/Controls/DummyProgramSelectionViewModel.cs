@@ -40,17 +40,17 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
                 // "A{lineBreak}{lineBreak}B" yields A, a spacer and B; "&amp;" is turned back into
                 // "&" first.
                 string[] split = descriptionText.Replace("&amp;", "&").Split(new [] { "{lineBreak}" }, StringSplitOptions.None);
-                foreach (string product in split)
+                foreach (string line in split)
                 {
                     // Empty or whitespace-only parts become a transparent 10-pixel separator, so
                     // doubled markers produce visible spacing.
-                    if (string.IsNullOrWhiteSpace(product))
+                    if (string.IsNullOrWhiteSpace(line))
                     {
                         stackPanel.Children.Add(new Separator { Height = 10, Foreground = new SolidColorBrush(Colors.Transparent), Background = new SolidColorBrush(Colors.Transparent) });
                     }
                     else
                     {
-                        stackPanel.Children.Add(new TextBlock { Text = product, TextWrapping = TextWrapping.Wrap });
+                        stackPanel.Children.Add(new TextBlock { Text = line, TextWrapping = TextWrapping.Wrap });
                     }
                 }
 

@@ -22,7 +22,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
     {
         private ExternProduct ExternProduct { get; }
 
-        private bool WasSelected { get; set; }
+        private bool ProgramShouldBeInstalled { get; set; }
 
         public bool IsLastProduct { get; set; }
 
@@ -41,17 +41,17 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
                 // Splitting on "{lineBreak}" gives one row per part; "&amp;" is decoded first so
                 // that the text shows a plain ampersand.
                 string[] split = descriptionText.Replace("&amp;", "&").Split(new [] { "{lineBreak}" }, StringSplitOptions.None);
-                foreach (string product in split)
+                foreach (string line in split)
                 {
                     // Empty parts become transparent 10-pixel spacers, so consecutive markers
                     // create blank space between paragraphs.
-                    if (string.IsNullOrWhiteSpace(product))
+                    if (string.IsNullOrWhiteSpace(line))
                     {
                         stackPanel.Children.Add(new Separator { Height = 10, Foreground = new SolidColorBrush(Colors.Transparent), Background = new SolidColorBrush(Colors.Transparent) });
                     }
                     else
                     {
-                        stackPanel.Children.Add(new TextBlock { Text = product, TextWrapping = TextWrapping.Wrap });
+                        stackPanel.Children.Add(new TextBlock { Text = line, TextWrapping = TextWrapping.Wrap });
                     }
                 }
 
@@ -66,11 +66,11 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
 
         public bool IsSelected
         {
-            get => WasSelected;
+            get => ProgramShouldBeInstalled;
             // Raises a change notification on every set, even when the value is unchanged.
             set
             {
-                WasSelected = value;
+                ProgramShouldBeInstalled = value;
                 OnPropertyChanged("IsSelected");
             }
         }

@@ -129,17 +129,15 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
                 {
                     if (package.IsVisible)
                     {
-                        var localization = package.Id;
-
-                        var package2 = SetupConfiguration.Packages.FirstOrDefault(x => x.Type == package.Id);
+                        var setupPackage = SetupConfiguration.Packages.FirstOrDefault(x => x.Type == package.Id);
                         // Packages that are an independent product are skipped. Packages unknown
                         // to this setup are listed by their Id. Known packages without a localized
                         // name get an empty name.
-                        if (package2 == null || package2.Configuration.IndependentProduct == null)
+                        if (setupPackage == null || setupPackage.Configuration.IndependentProduct == null)
                         {
-                            var packageName = package2 != null
-                                ? package2.Configuration.DisplayNames.FirstOrDefault(x => x.Key == RuntimeInformations.GetLocalizationName())?.Value ?? string.Empty
-                                : localization;
+                            var packageName = setupPackage != null
+                                ? setupPackage.Configuration.DisplayNames.FirstOrDefault(x => x.Key == RuntimeInformations.GetLocalizationName())?.Value ?? string.Empty
+                                : package.Id;
 
                             text.Add(string.Format("   - {0} {1}", packageName, package.Version));
                         }

@@ -54,15 +54,15 @@ namespace IxveNor.Setup.Wpf.ViewModels.Controls
             // Others compare the setup-relative version with the installed version, so both sides
             // are always the same kind.
             var versionSetup = package.Configuration.HasOwnStatusDetection ? package.InternVersion : package.Version(SetupVersion);
-            var versionIstan = package.Configuration.HasOwnStatusDetection ? packageInfo.InternVersion : packageInfo.Version;
+            var versionInstalled = package.Configuration.HasOwnStatusDetection ? packageInfo.InternVersion : packageInfo.Version;
 
             // Not installed means Add. Installed and older means Update, newer means Downgrade,
             // and equal means Repair.
             SelectedOption = ProgramSelectionOptions.Add;
             if (packageInfo.IsInstalled)
             {
-                if (versionIstan < versionSetup) SelectedOption = ProgramSelectionOptions.Update;
-                else if (versionIstan > versionSetup) SelectedOption = ProgramSelectionOptions.Downgrade;
+                if (versionInstalled < versionSetup) SelectedOption = ProgramSelectionOptions.Update;
+                else if (versionInstalled > versionSetup) SelectedOption = ProgramSelectionOptions.Downgrade;
                 else SelectedOption = ProgramSelectionOptions.Repair;
             }
         }

@@ -91,13 +91,13 @@ public class ChangeSqlPasswordViewModel : BaseViewModel
         }
     }
 
-    private bool SecureStringEqual(SecureString? secureString1, SecureString? secureString)
+    private bool SecureStringEqual(SecureString? secureString1, SecureString? secureString2)
     {
-        if (secureString1 == null || secureString == null)
+        if (secureString1 == null || secureString2 == null)
             return false;
 
         // Differing lengths return early without copying either secret into unmanaged memory.
-        if (secureString1.Length != secureString.Length)
+        if (secureString1.Length != secureString2.Length)
             return false;
 
         var bstr1 = IntPtr.Zero;
@@ -105,7 +105,7 @@ public class ChangeSqlPasswordViewModel : BaseViewModel
         try
         {
             bstr1 = Marshal.SecureStringToBSTR(secureString1);
-            bstr2 = Marshal.SecureStringToBSTR(secureString);
+            bstr2 = Marshal.SecureStringToBSTR(secureString2);
             var str1 = Marshal.PtrToStringBSTR(bstr1);
             var str2 = Marshal.PtrToStringBSTR(bstr2);
             // Ordinal comparison of the two decoded strings; both briefly exist as managed

@@ -46,7 +46,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
         /// Tries every path, even after a failure, so the returned list holds all folders that
         /// could not be created; an empty input yields (true, empty list).
         /// </summary>
-        public async Task<(bool, List<string>)> CreateInstallationPaths(List<string> createPaths)
+        public async Task<(bool Success, List<string> ErrorPaths)> CreateInstallationPaths(List<string> createPaths)
         {
             Logger.LogDebug("Erzeuge Installationspfade...");
 
@@ -81,7 +81,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
         /// message); the loop stops at the first failing path, so only one error message is ever
         /// reported.
         /// </summary>
-        public async Task<(bool, bool, List<string>, string)> CheckInstallationPaths()
+        public async Task<(bool NoErrorFound, bool ErrorPreventsInstallation, List<string> CreateInstallationPaths, string Error)> CheckInstallationPaths()
         {
             var error = string.Empty;
             var errorPreventsInstallation = false;

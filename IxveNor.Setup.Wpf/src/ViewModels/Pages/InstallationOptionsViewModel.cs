@@ -122,10 +122,10 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                     var pathChanged = new Action(() =>
                     {
                         path.Path = pathModel.Path;
-                        var packages = selectedPackages.FirstOrDefault(x => x.Type == path.ProductName);
-                        if (packages != null)
+                        var package = selectedPackages.FirstOrDefault(x => x.Type == path.ProductName);
+                        if (package != null)
                         {
-                            foreach (var variable in packages.Variables.Where(x => x.Name == path.VariableName))
+                            foreach (var variable in package.Variables.Where(x => x.Name == path.VariableName))
                                 variable.Result = path.Path;
                         }
                     });

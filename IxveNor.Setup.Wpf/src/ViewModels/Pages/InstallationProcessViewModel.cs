@@ -521,8 +521,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             {
                 try
                 {
-                    var photo = element.Base64String;
-                    var b = Convert.FromBase64String(photo);
+                    var b = Convert.FromBase64String(element.Base64String);
                     var bi = new BitmapImage();
                     bi.BeginInit();
                     bi.StreamSource = new MemoryStream(b);

@@ -341,13 +341,13 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                                     // Built on each click. The setup variables come first, then
                                     // the parent package's variables, or the current product's
                                     // when the parent has none.
-                                    var path = setupVariables.ToList();
-                                    path.AddRange(exectuableParentProduct.Variables.Any() ? exectuableParentProduct.Variables : product.Variables);
+                                    var variables = setupVariables.ToList();
+                                    variables.AddRange(exectuableParentProduct.Variables.Any() ? exectuableParentProduct.Variables : product.Variables);
 
                                     // Doubled backslashes left by variable substitution are
                                     // collapsed before starting. For example, C:\\App\\x.exe
                                     // becomes C:\App\x.exe.
-                                    var exePath = RuntimeVariablesManager.GetValue(executable.TargetPath.NormalizedPath, path).Replace("\\\\", "\\");
+                                    var exePath = RuntimeVariablesManager.GetValue(executable.TargetPath.NormalizedPath, variables).Replace("\\\\", "\\");
 
                                     await ExternProgramsManager.StartProcessAsync(new ProcessStartInfo(exePath)
                                     {

@@ -170,11 +170,11 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
 
             textBlock.MouseLeftButtonDown += async (s, e) =>
             {
-                string notepadTitle = Uebersetzung.TT("Lizenz- und Nutzungsbedingungen IxveNor-Software");
+                string caption = Uebersetzung.TT("Lizenz- und Nutzungsbedingungen IxveNor-Software");
                 string licence = await ReadLicenseFile(kuerzel, cultureName);
 
                 await MessageBoxManager.ShowMultiLineMessage(licence.Split(new[] { "\r\n" },
-                    StringSplitOptions.None), notepadTitle, null);
+                    StringSplitOptions.None), caption, null);
             };
             LicenceText.Children.Add(textBlock);
 

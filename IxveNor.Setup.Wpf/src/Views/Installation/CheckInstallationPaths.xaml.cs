@@ -27,36 +27,34 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                 if (DataContext is CheckInstallationPathsViewModel vm)
                 {
                     var tryCreateInstallationPaths = false;
-                    // Item1 means folders are missing, Item2 blocks the install, Item3 lists the
-                    // folders and Item4 holds the message for the user.
                     var checkPaths = await vm.CheckInstallationPaths();
 
-                    if (checkPaths.Item1)
+                    if (checkPaths.NoErrorFound)
                     {
-                        var (item1, item2) = await vm.CreateInstallationPaths(checkPaths.Item3);
+                        var (success, errorPaths) = await vm.CreateInstallationPaths(checkPaths.CreateInstallationPaths);
                         // Set before the result is known, so a failed attempt is not repeated if
                         // the user continues anyway.
                         tryCreateInstallationPaths = true;
-                        if (item1)
+                        if (success)
                         {
                             App.NavigateTo<LicenceViewModel>();
                             return;
                         }
                         // A single folder gets the singular wording. The message names the failed
-                        // folders returned in item2.
-                        checkPaths.Item4 = item2.Count == 1 ? Uebersetzung.FormatTT("Fehler beim anlegen des Verzeichnisses: {0}", item2.First()) : Uebersetzung.FormatTT("Fehler beim anlegen der Verzeichnisse: {0}", string.Join(", ", item2));
+                        // folders.
+                        checkPaths.Error = errorPaths.Count == 1 ? Uebersetzung.FormatTT("Fehler beim anlegen des Verzeichnisses: {0}", errorPaths.First()) : Uebersetzung.FormatTT("Fehler beim anlegen der Verzeichnisse: {0}", string.Join(", ", errorPaths));
                     }
 
                     // A blocking problem is only shown and never offered to the user for override;
                     // the wizard returns to the options page.
-                    if (checkPaths.Item2)
+                    if (checkPaths.ErrorPreventsInstallation)
                     {
-                        await vm.ShowInstallationNotPossible(checkPaths.Item4);
+                        await vm.ShowInstallationNotPossible(checkPaths.Error);
                         App.NavigateTo<InstallationOptionsViewModel>();
                         return;
                     }
 
-                    var message = checkPaths.Item4 + "\r\n" + Uebersetzung.TT("Soll die Installation trotzdem ausgeführt werden?");
+                    var message = checkPaths.Error + "\r\n" + Uebersetzung.TT("Soll die Installation trotzdem ausgeführt werden?");
 
                     if (await vm.AskUserIfInstallationInSpiteOfErrors(message) == MessageBoxResult.Yes)
                     {
@@ -64,7 +62,7 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                         // fail again the same way.
                         if (!tryCreateInstallationPaths)
                         {
-                            await vm.CreateInstallationPaths(checkPaths.Item3);
+                            await vm.CreateInstallationPaths(checkPaths.CreateInstallationPaths);
                         }
                         App.NavigateTo<LicenceViewModel>();
                         return;

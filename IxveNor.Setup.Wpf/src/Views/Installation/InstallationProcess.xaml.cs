@@ -24,7 +24,7 @@ namespace IxveNor.Setup.Wpf.Views.Installation
         /// <summary>
         /// Which of the two image controls shows the current slide; alternates 0 and 1.
         /// </summary>
-        private int NextSlideShowIndex { get; set; }
+        private int SlideShowImageControlIndex { get; set; }
         /// <summary>
         /// Cleared when the installation ends, so the slideshow loop stops within one cycle.
         /// </summary>
@@ -45,7 +45,7 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                 {
                     await vm.InitSlideshow();
                     SlideShowIndex = 0;
-                    NextSlideShowIndex = 0;
+                    SlideShowImageControlIndex = 0;
                     // Two image controls so that one fades out while the other fades in.
                     SlideShowImageControls = new[] { Slide1, Slide2 };
                     SetImage(vm);
@@ -88,9 +88,9 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                 await Task.Delay(8000);
                 try
                 {
-                    var oldIndex = NextSlideShowIndex;
+                    var oldIndex = SlideShowImageControlIndex;
                     // Toggles the control: 0 becomes 1 and 1 becomes 0.
-                    NextSlideShowIndex = ++NextSlideShowIndex % 2;
+                    SlideShowImageControlIndex = ++SlideShowImageControlIndex % 2;
                     SlideShowIndex += 1;
                     // Wraps round: with 3 slides the index goes 0, 1, 2, 0.
                     if (SlideShowIndex > vm.SlideShowElements.Count - 1)
@@ -99,14 +99,14 @@ namespace IxveNor.Setup.Wpf.Views.Installation
                     }
 
                     var oldImage = SlideShowImageControls[oldIndex];
-                    var nextImage = SlideShowImageControls[NextSlideShowIndex];
+                    var nextImage = SlideShowImageControls[SlideShowImageControlIndex];
                     SetImage(vm);
 
-                    if (SlideShow.Resources["FadeOut"] is Storyboard storyboard1)
+                    if (SlideShow.Resources["FadeOut"] is Storyboard fadeOut)
                     {
                         // Cloned before starting; FadeIn below is begun directly on the shared
                         // storyboard.
-                        storyboard1.Clone().Begin(oldImage);
+                        fadeOut.Clone().Begin(oldImage);
                     }
 
                     (SlideShow.Resources["FadeIn"] as Storyboard)?.Begin(nextImage);
@@ -134,7 +134,7 @@ namespace IxveNor.Setup.Wpf.Views.Installation
 
             try
             {
-                var image = SlideShowImageControls[NextSlideShowIndex];
+                var image = SlideShowImageControls[SlideShowImageControlIndex];
                 var imageElement = vm.SlideShowElements.ElementAt(SlideShowIndex);
                 image.Source = imageElement.Value.Source;
                 // A hand cursor shows that clicking the slide opens a link.
