@@ -83,14 +83,14 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
                 // text is used.
                 if (InstallationInformation.IsSingleInstanceInstallation)
                 {
-                    var name = SetupConfiguration.Packages
+                    var package = SetupConfiguration.Packages
                         .FirstOrDefault(x => x.Configuration.IndependentProduct?.Name == InstallationInformation.NameOfSingleInstanceInstallation);
 
-                    if (name is not null)
+                    if (package is not null)
                     {
                         // When no display name exists for the current language, displayName is
                         // null, and the result is the company name followed by a trailing space.
-                        string displayName = name.Configuration.DisplayNames.FirstOrDefault(x => x.Key == RuntimeInformations.GetLocalizationName())?.Value;
+                        string displayName = package.Configuration.DisplayNames.FirstOrDefault(x => x.Key == RuntimeInformations.GetLocalizationName())?.Value;
 
                         return $"{Branding.CompanyName} {displayName}";
                     }
@@ -135,8 +135,6 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
                 {
                     if (!package.IsVisible) continue;
 
-                    string packageId = package.Id;
-
                     var packageInformation = SetupConfiguration.Packages.FirstOrDefault(x => x.Type == package.Id);
 
                     if (packageInformation?.Configuration.IndependentProduct is not null) continue;
@@ -145,7 +143,7 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
                     // package without a name for the current language shows an empty name.
                     string name = packageInformation is not null
                         ? packageInformation.Configuration.DisplayNames.FirstOrDefault(x => x.Key == RuntimeInformations.GetLocalizationName())?.Value ?? string.Empty
-                        : packageId;
+                        : package.Id;
 
                     packageList.Add($"   - {name} {package.Version}");
                 }
@@ -165,10 +163,8 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
         {
             get
             {
-                bool isMatchingLanguage = InstallationInformation.SupportedElsterVersion == new System.Version("0.0.0.0")
-                                          && !InstallationInformation.IsLegacyInstallation;
-
-                if (isMatchingLanguage)
+                if (InstallationInformation.SupportedElsterVersion == new System.Version("0.0.0.0")
+                    && !InstallationInformation.IsLegacyInstallation)
                 {
                     return true;
                 }

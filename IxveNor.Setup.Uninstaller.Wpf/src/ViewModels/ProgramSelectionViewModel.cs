@@ -109,12 +109,12 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
 
             if (text == null)
             {
-                // If not found, try to find a matching region 
-                string region = localization.Split('-').First();
+                // If not found, try to find a matching language
+                string language = localization.Split('-').First();
 
                 // The prefix match takes any key that starts with the language part. For "de-AT",
                 // "de-DE" matches if it comes first in the list.
-                text = texts.FirstOrDefault(x => x.Key.StartsWith(region))?.Value;
+                text = texts.FirstOrDefault(x => x.Key.StartsWith(language))?.Value;
             }
 
             if (text == null)
