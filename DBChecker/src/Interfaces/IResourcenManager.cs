@@ -12,7 +12,7 @@ namespace DBChecker.Interfaces
         string GetReadCompatibilityLevelScript(string databaseName);
         string GetCheckMinVersionScript(string databaseName, int minVersion);
         string GetReorganisationHistoryVersionScript(string databaseName);
-        string GetProgramVersion(string databaseName, string program);
+        string GetProgramVersionScript(string databaseName, string program);
         string GetForeignTriggerScript();
         string GetTablesScript();
         string GetTableSchemaScript();

@@ -120,7 +120,7 @@ namespace DBChecker.Manager
         {
             var version = "0.0";
             var connectionString = SqlConnectionStringBuilder.ConnectionString;
-            string sql = ResourcenManager.GetProgramVersion(database.Name, programm);
+            string sql = ResourcenManager.GetProgramVersionScript(database.Name, programm);
 
             await SqlReader.ReadLineByLine(sql, connectionString, reader =>
             {
@@ -168,15 +168,7 @@ namespace DBChecker.Manager
                     return;
                 }
 
-                byte minimumLevel;
-                // The minimum level 150 is taken via text into a byte. It fits the byte range of
-                // 0..255, so TryParse succeeds.
-                if (!byte.TryParse(150.ToString(), out minimumLevel ))
-                {
-                    Result.Errors.Add(
-                            $"Das kleinste CompatibilityLevel der {databaseName}-Datenbank konnte nicht gelesen werden.");
-                    return;
-                }
+                const byte minimumLevel = 150;
 
                 if (level.Value < minimumLevel)
                 {
@@ -211,8 +203,8 @@ namespace DBChecker.Manager
                     var objectName = reader.GetString(reader.GetOrdinal("name"));
                     // A trigger is reported only if it is neither one of the supplied scripts nor
                     // one of the fixed trigger names for this table.
-                    bool exclude = sqlScripts.Find(x => x.Name == objectName) == null && !new[] { "SL_ai_Kunden_InsertCRMAdresse", "SL_ai_Liefer_InsertCRMAdresse", "SL_ai_Interess_InsertCRMAdresse", "SL_ai_" + tableName + "_KeyAuto" }.Contains(objectName);
-                    if (exclude)
+                    bool isUnknownTrigger = sqlScripts.Find(x => x.Name == objectName) == null && !new[] { "SL_ai_Kunden_InsertCRMAdresse", "SL_ai_Liefer_InsertCRMAdresse", "SL_ai_Interess_InsertCRMAdresse", "SL_ai_" + tableName + "_KeyAuto" }.Contains(objectName);
+                    if (isUnknownTrigger)
                     {
                         invalidObjects.Add(objectName);
                     }
@@ -616,7 +608,7 @@ namespace DBChecker.Manager
             var primaryFields = tableColumns.Where(x => x.IsPrimary || x.IsIdentity).ToList();
             primaryFields.RemoveAll(x => !table.Columns.Any(y => y.Name == x.Name));
             var primaryFieldNames = String.Join(",", primaryFields.Select(x => $"[{x.Name}]"));
-            var primaryFieldsEvaluation = new StringBuilder($"select {primaryFieldNames} from [{table.Name}] where ");
+            var query = new StringBuilder($"select {primaryFieldNames} from [{table.Name}] where ");
 
             // we use the iD for ADO.NET column reference (must be identity)
             var idRow = tableColumns.FirstOrDefault(x => x.IsIdentity);
@@ -626,19 +618,19 @@ namespace DBChecker.Manager
             {
                 if (i != 0)
                 {
-                    primaryFieldsEvaluation.Append(" or ");
+                    query.Append(" or ");
                 }
 
                 // Example: columns D1 and D2 give "CAST(D1 AS TIME) <> '00:00:00' or CAST(D2 AS
                 // TIME) <> '00:00:00'". Here the column names are not bracketed.
-                primaryFieldsEvaluation.Append("CAST(" + invalidColumns[i] + " AS TIME) <> '00:00:00'");
+                query.Append("CAST(" + invalidColumns[i] + " AS TIME) <> '00:00:00'");
             }
 
             SqlConnectionStringBuilder.InitialCatalog = databaseName;
 
             try
             {
-                await SqlReader.ReadLineByLine(primaryFieldsEvaluation.ToString(),
+                await SqlReader.ReadLineByLine(query.ToString(),
                     SqlConnectionStringBuilder.ConnectionString,
                     reader =>
                     {
@@ -921,7 +913,7 @@ namespace DBChecker.Manager
                 // selected field is [primaerfeld1], the second [primaerfeld2] and so on.
                 // PrimaryFieldValues reads the columns back by exactly these aliases, so both must
                 // keep the same numbering.
-                result = $"[{currentTable.Name}].[{tableIdName}] AS [primaerfeld{selectFieldList.Count}]";
+                result = $"[{currentTable.Name}].[{tableIdName}] AS [{Constants.PrimaerfeldPraefix}{selectFieldList.Count}]";
             }
 
             primaryFields = tableColumns.Where(x => x.IsPrimary || x.IsIdentity)
@@ -937,12 +929,11 @@ namespace DBChecker.Manager
 
             primaryFields.ForEach(primaryFieldName =>
             {
-                var name = primaryFieldName;
-                if (currentTable.Felder.Items.Any(x => x.Name == name))
+                if (currentTable.Felder.Items.Any(x => x.Name == primaryFieldName))
                 {
                     selectFieldList.Add(primaryFieldName);
                     result =
-                        $"{result}{(string.IsNullOrEmpty(result) ? String.Empty : ", ")}[{currentTable.Name}].[{primaryFieldName}] AS [primaerfeld{selectFieldList.Count}]";
+                        $"{result}{(string.IsNullOrEmpty(result) ? String.Empty : ", ")}[{currentTable.Name}].[{primaryFieldName}] AS [{Constants.PrimaerfeldPraefix}{selectFieldList.Count}]";
                 }
             });
 
@@ -984,7 +975,7 @@ namespace DBChecker.Manager
                     // Each row gives one indented line, e.g. "    Key: [5], Nr: [A1]", ending with
                     // a line break.
                     result.Append(i == 0 ? "    " : ", ");
-                    var value = reader.GetValue(reader.GetOrdinal("primaerfeld" + (i + 1)));
+                    var value = reader.GetValue(reader.GetOrdinal(Constants.PrimaerfeldPraefix + (i + 1)));
                     result.Append($"{primaryFields[i]}: [{value}]");
                 }
                 result.AppendLine();

@@ -97,7 +97,7 @@ namespace DBChecker.Manager
 
         public async Task<bool> TryLoadStandardXml()
         {
-            bool hasDatabaseDefinition = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 if (StandardXmlLocator.HasValidPath() == false)
                 {
@@ -109,8 +109,6 @@ namespace DBChecker.Manager
                 }
                 return false;
             });
-
-            return hasDatabaseDefinition;
         }
 
         /// <summary>

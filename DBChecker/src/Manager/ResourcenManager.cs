@@ -41,7 +41,7 @@ SELECT [Programm] FROM {Name(databaseName)}.{Programmkopplung} WHERE [Versionsnu
  WHERE [Versionsnummer] IS NOT NULL ORDER BY [Versionsnummer] DESC;";
         }
 
-        public string GetProgramVersion(string databaseName, string program)
+        public string GetProgramVersionScript(string databaseName, string program)
         {
             return $@"DECLARE @programm nvarchar(255) = {Text(program)};
 SELECT ISNULL([Programmversion], N'') FROM {Name(databaseName)}.{Programmkopplung} WHERE [Programm] = @programm;";

@@ -22,8 +22,7 @@ namespace DBChecker.Models
 
         public async Task<bool> ReadAsync(CancellationToken cancellationToken = default)
         {
-            var result = await Reader.ReadAsync(cancellationToken);
-            return result;
+            return await Reader.ReadAsync(cancellationToken);
         }
 
         public object GetValue(int ordinal)

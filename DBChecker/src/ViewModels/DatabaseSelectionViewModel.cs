@@ -21,7 +21,7 @@ namespace DBChecker.ViewModels
             SelectedDatabases = new ObservableCollection<string>();
             SelectedDatabases.CollectionChanged += SelectedDatabases_CollectionChanged;
             // Set before AllDatabases is loaded, so the setter only notifies here; the prefix
-            // filter is applied later in LoadDatabaseTables.
+            // filter is applied later in LoadDatabases.
             OnlyShowIxveNorDatabases = true;
             DatabaseManager = databaseManager;
             // The option shows what the manager still holds from an earlier check.
@@ -82,7 +82,7 @@ namespace DBChecker.ViewModels
 
         public IDatabaseManager DatabaseManager { get; set; }
 
-        public async Task LoadDatabaseTables()
+        public async Task LoadDatabases()
         {
             AllDatabases = await DatabaseManager.ReadDatabases();
             // Filtered to the "SL_" prefix as OnlyShowIxveNorDatabases currently says.

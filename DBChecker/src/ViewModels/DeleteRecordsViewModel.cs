@@ -37,9 +37,7 @@ namespace DBChecker.ViewModels
                 using (var conn = new SqlConnection(connectionStringBuilder.ConnectionString))
                 using (var cmd = new SqlCommand(command, conn))
                 {
-                    // A null id is sent as DBNull, so the statement compares against NULL and
-                    // deletes no rows.
-                    cmd.Parameters.AddWithValue("@id", (object)record.Id ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@id", record.Id);
                     await conn.OpenAsync();
                     await cmd.ExecuteNonQueryAsync();
                 }

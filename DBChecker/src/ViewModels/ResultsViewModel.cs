@@ -289,9 +289,9 @@ namespace DBChecker.ViewModels
                     stringBuilder.Append(Environment.NewLine + $"Datenbank: {checkResult.DatabaseName}" + Environment.NewLine);
                     if (checkResult.Warnings.Any())
                     {
-                        foreach (var error in checkResult.Warnings)
+                        foreach (var warning in checkResult.Warnings)
                         {
-                            stringBuilder.Append(error + Environment.NewLine);
+                            stringBuilder.Append(warning + Environment.NewLine);
                         }
                     }
                     else
@@ -308,9 +308,9 @@ namespace DBChecker.ViewModels
                     stringBuilder.Append(Environment.NewLine + $"Datenbank: {checkResult.DatabaseName}" + Environment.NewLine);
                     // Unlike errors and warnings, a database with no hints gets no placeholder
                     // line.
-                    foreach (var error in checkResult.Hints)
+                    foreach (var hint in checkResult.Hints)
                     {
-                        stringBuilder.Append(error + Environment.NewLine);
+                        stringBuilder.Append(hint + Environment.NewLine);
                     }
                 }
                 File.WriteAllText(hintPath, stringBuilder.ToString());

@@ -22,7 +22,7 @@ public partial class DatabaseSelectionView : UserControl
                 return;
             }
 
-            await vm.LoadDatabaseTables();
+            await vm.LoadDatabases();
         };
 
         // SelectAll and UnselectAll raise SelectionChanged, which keeps SelectedDatabases in step.
